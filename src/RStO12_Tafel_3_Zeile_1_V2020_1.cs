@@ -121,7 +121,7 @@ namespace Subassembly
                 {
                     // Thrown from the static constructor, this makes the class unusable for the
                     // rest of the app domain.
-                    throw new ApplicationException("Failed to compile assembly from source!" + cr.Errors.ToString());
+                    throw new ApplicationException("Failed to compile assembly from source!" + Environment.NewLine + string.Join(Environment.NewLine, cr.Errors.Cast<System.CodeDom.Compiler.CompilerError>()));
                 }
             }
         }
