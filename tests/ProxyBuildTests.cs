@@ -61,7 +61,7 @@ public class ProxyBuildTests : IDisposable
         var time = new DateTime(2020, 1, 1);
         File.SetLastWriteTime(Dll, time);
         File.SetLastWriteTime(Template, templateNewer ? time.AddSeconds(1) : time);
-        Assert.Contains("Draw: RStO12_Tafel_3_Zeile_1_V2020_1 e8dc00f3afb34775999fa7d97b21e799 " + version, Run().stdout);
+        Assert.Contains("Draw: " + Tokens.Replace("13.0.1361.0", version), Run().stdout);
     }
 
     [Fact]
