@@ -21,8 +21,8 @@ namespace Subassembly
         #region Static Constructor 
 
         /// <summary>
-        /// Runs once per app domain. If the DLL exists but the template is missing, this returns
-        /// before InitializeMethods, so every MethodInfo field stays null.
+        /// Runs once per app domain. If the DLL exists but the template is missing, the existing
+        /// DLL is loaded as it is.
         /// </summary>
         static RStO12_Tafel_3_Zeile_1_V2020_1()
         {
@@ -49,8 +49,6 @@ namespace Subassembly
                 if (dllWriteTime < tempWriteTime)
                     shouldRecompileDll = true;
             }
-            else
-                return; //unable to find the template file
 
             if (shouldRecompileDll)
             {
@@ -83,8 +81,8 @@ namespace Subassembly
 
         private static void InitializeMethods(string dllFile)
         {
-            // Any failure is swallowed. Fields assigned before the failure keep their values, the
-            // rest stay null, and the instance is created last.
+            // Any failure is rethrown with its cause, so the static constructor fails with it
+            // instead of leaving the fields null.
             try
             {
                 Assembly assem = Assembly.LoadFrom(dllFile);
@@ -97,7 +95,10 @@ namespace Subassembly
                 _GetOutputParametersMethod = t.GetMethod("GetOutputParameters");
                 _subassemblyProxy = Activator.CreateInstance(t);
             }
-            catch (Exception) { }
+            catch (Exception ex)
+            {
+                throw new ApplicationException("Failed to load the proxy from " + dllFile, ex);
+            }
         }
 
         //Parameters: sourceCodes -- string to be compiled; outputDLLPath -- string contains the path of output dll

@@ -65,15 +65,14 @@ public class ProxyBuildTests : IDisposable
     }
 
     [Fact]
-    public void TemplateMissingWithDllLeavesMethodsUnset()
+    public void TemplateMissingWithDllLoadsTheExistingDll()
     {
         Setup(true);
         Run();
         File.Delete(Template);
         var run = Run();
-        Assert.NotEqual(0, run.exit);
-        Assert.Contains("NullReferenceException", run.stderr);
-        Assert.DoesNotContain("GetLogicalNames", run.stdout);
+        Assert.Equal(0, run.exit);
+        Assert.Contains("Draw: " + Tokens, run.stdout);
     }
 
     [Fact]
