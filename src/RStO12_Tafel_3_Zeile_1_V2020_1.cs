@@ -43,10 +43,10 @@ namespace Subassembly
             else if (System.IO.File.Exists(templatePath))
             {
                 DateTime dllWriteTime = System.IO.File.GetLastWriteTime(dllPath);
-                DateTime tempWriteTime = System.IO.File.GetLastWriteTime(templatePath);
+                DateTime templateWriteTime = System.IO.File.GetLastWriteTime(templatePath);
                 // Strict less-than, so equal timestamps keep the existing DLL and skip the
                 // rebuild.
-                if (dllWriteTime < tempWriteTime)
+                if (dllWriteTime < templateWriteTime)
                     shouldRecompileDll = true;
             }
 
